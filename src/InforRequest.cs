@@ -12,7 +12,11 @@ namespace PrileTia.Utilidades.AdminLog
         {
             time = DateTime.Now;
             rq = HttpContext.Current?.Request;
-            payload = ppayload;
+            rqId = RecuperarIdRq(null);
+            headers = RecuperaHeaders();
+            payload = string.IsNullOrEmpty(ppayload) ? RecuperaPayload() : ppayload;
+            queryString = RecuperaQueryString();
+            snEsRequest = ExisteRq();
         }
         public DateTime time { get; set; }
         public string rqId { get; set; }
@@ -49,7 +53,7 @@ namespace PrileTia.Utilidades.AdminLog
                 {
                     rq.InputStream.Position = 0;
                     // Leer el cuerpo   
-                    using (StreamReader stream = new StreamReader(rq.InputStream))
+                    using (StreamReader stream = new StreamReader(rq.InputStream, System.Text.Encoding.UTF8, true, 1024, true))
                     {
                         // Obtenemos el cuerpo de la request como una cadena de texto 
                         cadenaPayload = stream.ReadToEnd();
