@@ -217,7 +217,7 @@ namespace PrileTia.Utilidades.AdminLog
         public static void EscribirMensajeCabecera(String titulo, String mensaje, ILog log = null, InforRequest info = null)
         {
             log = DefLog(log);
-            var strMensaje = mensaje;
+            var strMensaje = titulo + mensaje;
             NDC.Clear(); // borra todos los elementos del Diagnostics Contexto 
             NDC.Push(InforRequest.RecuperarIdRq(info)); // agrega id peticion en cada linea del log
             log.Info(strMensaje);
@@ -290,7 +290,7 @@ namespace PrileTia.Utilidades.AdminLog
             {
                 // This runs on a thread-pool thread. The NDC that AgregarMensajeLog sets through
                 // EscribirInfo belongs to that worker thread, not to the caller.
-                return AgregarMensajeLog(cabecera, tipo, rq, ex, addData, objData);
+                return AgregarMensajeLog(cabecera, tipo, rq, ex, addData, objData, log);
             }, HttpContext.Current);
         }
 
