@@ -1,4 +1,3 @@
-using log4net;
 using log4net.Core;
 using PrileTia.Utilidades.Generales.Constantes;
 using System;

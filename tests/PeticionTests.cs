@@ -1,6 +1,6 @@
-using System;
 using PrileTia.Utilidades.Generales.Constantes;
 using PrileTia.Utilidades.Generales.Interfaces;
+using System;
 using System.Linq;
 using System.Web;
 using Xunit;
