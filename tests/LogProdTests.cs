@@ -118,7 +118,7 @@ namespace PrileTia.Utilidades.AdminLog.Tests
         public void RegistrarEventoError_DevuelveUnIdNuevoQueQuedaEnElLog()
         {
             var ex = Registro.Lanzar(new Exception("fuera", new InvalidOperationException("dentro")));
-            var devueltos = new string[3];
+            var devueltos = new string[2];
             var eventos = Registro.Capturar(() =>
             {
                 devueltos[0] = LogProd.RegistrarEventoError(ex, LogProd.GetLogger("Pagos"));
