@@ -70,10 +70,10 @@ namespace PrileTia.Utilidades.AdminLog
         private string RecuperaQueryString()
         {
             string cadenaQueryString = string.Empty;
-            HttpRequest context = HttpContext.Current?.Request;
-            if (context != null)
+            HttpRequest peticion = HttpContext.Current?.Request;
+            if (peticion != null)
             {
-                cadenaQueryString = context.ServerVariables["QUERY_STRING"];
+                cadenaQueryString = peticion.ServerVariables["QUERY_STRING"];
             }
             return cadenaQueryString;
 
