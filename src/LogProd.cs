@@ -155,8 +155,8 @@ namespace PrileTia.Utilidades.AdminLog
                 // was caught.
                 if (snStackTrace) stack = "[Source: " + exBase.Source + "] " + "\n[StackTrace :" +
                                           exBase.StackTrace + "]\n";
-                var idTipoException = "[Tipo:" + exBase.GetType().Name + "]";
-                var idtipoMssg = "[Mesaje Inicial:" + exBase.Message + "]";
+                var tipoException = "[Tipo:" + exBase.GetType().Name + "]";
+                var mensajeInicial = "[Mesaje Inicial:" + exBase.Message + "]";
 
                 // The context is set only when an exception is present. A null exception writes
                 // nothing at all.
@@ -164,7 +164,7 @@ namespace PrileTia.Utilidades.AdminLog
                 NDC.Push(InforRequest.RecuperarIdRq(info)); // agrega id peticion en cada linea del log
                 // The full exception is still passed to log4net, so the appender can print the
                 // whole chain as well.
-                log.Error(cabecera + idTipoException + idtipoMssg + "\nEn " + stack + "[Mensaje Error:" +
+                log.Error(cabecera + tipoException + mensajeInicial + "\nEn " + stack + "[Mensaje Error:" +
                           exBase.Message + "]", ex);
             }
         }
@@ -338,7 +338,7 @@ namespace PrileTia.Utilidades.AdminLog
                     var stack = ex.StackTrace;
                     if (exBase.Message == ex.Message)
                     {
-                        mensaje += $"{ex.Message}";
+                        mensaje += ex.Message;
                     }
                     else
                     {
